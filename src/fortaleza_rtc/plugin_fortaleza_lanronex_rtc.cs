@@ -84,6 +84,7 @@ namespace plugins
 			string protocolo = resposta.Substring(ii, jj - ii);
 			
 			BeltaroConsultarLoteRpsEnvio envioLote = new BeltaroConsultarLoteRpsEnvio();
+			envioLote.Ambiente = envio.Ambiente;
 			envioLote.ConsultarLoteRpsEnvio = new ConsultarLoteRpsEnvio();
 			envioLote.ConsultarLoteRpsEnvio.Prestador = new tcIdentificacaoPrestador();
 			envioLote.ConsultarLoteRpsEnvio.Prestador.CpfCnpj = new tcCpfCnpj();

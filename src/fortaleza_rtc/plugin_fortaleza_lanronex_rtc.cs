@@ -521,6 +521,7 @@ namespace plugins
                             if (!string.IsNullOrEmpty(ibsCbsOrig.imovel.end.CEP))
                             {
                                 endereco.Cep = int.Parse(ibsCbsOrig.imovel.end.CEP);
+                                endereco.CepSpecified = true;
                             }
 
                             ibsCbsDest.Imovel.Endereco = endereco;

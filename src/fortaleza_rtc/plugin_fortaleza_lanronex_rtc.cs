@@ -99,6 +99,12 @@ namespace plugins
 			{
 				resposta = ConsultarSituacaoLoteRps(envioLote, url, certificado);
 				
+				if(!resposta.Contains("<Situacao>"))
+				{
+					resposta = MontaResposta("ConsultarLoteRpsResposta", "ListaNfse", resposta, envioLote.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.Item);
+					return;
+				}
+				
 				ii = resposta.IndexOf("<Situacao>") + 10;
 				jj = resposta.IndexOf("</Situacao>");
 				situacao = resposta.Substring(ii, jj - ii);

@@ -192,6 +192,7 @@ namespace tests
             string resposta = "";
             plugin.BeltaroEnviarLoteRps(envio, url, null, ref resposta);
             envio.ComplementoLote.DadosPrestador.Endereco.CodigoMunicipio = 2303709;
+            envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.IBSCBS.valores.trib.gIBSCBS.gTribRegular = null;
             plugin.BeltaroEnviarLoteRps(envio, url, null, ref resposta);
             string lote = servidor.Recebidos[0];
 
@@ -218,6 +219,9 @@ namespace tests
             Assert.Equal(new[] { "01" }, Valores(lote, grupo + "t:CodigoCreditoPresumido"));
             Assert.Equal(new[] { "000" }, Valores(lote, grupo + "t:GrupoInfoTributacaoRegular/t:CodigoSitTribReg"));
             Assert.Equal(new[] { "10.00", "5.00", "2.50" }, Valores(lote, grupo + "t:GrupoDiferimento/*"));
+            // o diferimento vai também sem o grupo de tributação regular
+            Assert.Empty(Valores(servidor.Recebidos[1], grupo + "t:GrupoInfoTributacaoRegular"));
+            Assert.Equal(new[] { "10.00", "5.00", "2.50" }, Valores(servidor.Recebidos[1], grupo + "t:GrupoDiferimento/*"));
         }
 
         [Fact]

@@ -670,32 +670,32 @@ namespace plugins
                                 {
                                     ibsCbsDest.Valores.TributosIbsCbs.GrupoIbsCbs.GrupoInfoTributacaoRegular.CodigoSitTribReg = gIBSCBS.gTribRegular.CSTReg;
                                 }
+                            }
 
-                                // Grupo de diferimentos
-                                if (gIBSCBS.gDif != null)
+                            // Grupo de diferimentos
+                            if (gIBSCBS.gDif != null)
+                            {
+                                var grupoDiferimento = new nfse_fortaleza.tcGrupoDiferimento();
+
+                                if (gIBSCBS.gDif.pDifUF != 0)
                                 {
-                                    var grupoDiferimento = new nfse_fortaleza.tcGrupoDiferimento();
-
-                                    if (gIBSCBS.gDif.pDifUF != 0)
-                                    {
-                                        grupoDiferimento.PercentualDiferimentoIbsUf = gIBSCBS.gDif.pDifUF;
-                                        grupoDiferimento.PercentualDiferimentoIbsUfSpecified = true;
-                                    }
-
-                                    if (gIBSCBS.gDif.pDifMun != 0)
-                                    {
-                                        grupoDiferimento.PercentualDiferimentoIbsMun = gIBSCBS.gDif.pDifMun;
-                                        grupoDiferimento.PercentualDiferimentoIbsMunSpecified = true;
-                                    }
-
-                                    if (gIBSCBS.gDif.pDifCBS != 0)
-                                    {
-                                        grupoDiferimento.PercentualDiferimentoCbs = gIBSCBS.gDif.pDifCBS;
-                                        grupoDiferimento.PercentualDiferimentoCbsSpecified = true;
-                                    }
-
-                                    ibsCbsDest.Valores.TributosIbsCbs.GrupoIbsCbs.GrupoDiferimento = grupoDiferimento;
+                                    grupoDiferimento.PercentualDiferimentoIbsUf = gIBSCBS.gDif.pDifUF;
+                                    grupoDiferimento.PercentualDiferimentoIbsUfSpecified = true;
                                 }
+
+                                if (gIBSCBS.gDif.pDifMun != 0)
+                                {
+                                    grupoDiferimento.PercentualDiferimentoIbsMun = gIBSCBS.gDif.pDifMun;
+                                    grupoDiferimento.PercentualDiferimentoIbsMunSpecified = true;
+                                }
+
+                                if (gIBSCBS.gDif.pDifCBS != 0)
+                                {
+                                    grupoDiferimento.PercentualDiferimentoCbs = gIBSCBS.gDif.pDifCBS;
+                                    grupoDiferimento.PercentualDiferimentoCbsSpecified = true;
+                                }
+
+                                ibsCbsDest.Valores.TributosIbsCbs.GrupoIbsCbs.GrupoDiferimento = grupoDiferimento;
                             }
                         }
 

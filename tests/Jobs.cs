@@ -113,6 +113,12 @@ namespace tests
             Assert.Equal(new[] { "1" }, Valores(resposta, confirmacao + "/a:Pedido/a:InfPedidoCancelamento/a:IdentificacaoNfse/a:Numero"));
             Assert.Equal(new[] { "11222333000181" }, Valores(resposta, "//a:IdentificacaoNfse/a:CpfCnpj/a:Cnpj"));
             Assert.Single(Valores(resposta, confirmacao + "/a:DataHora"));
+
+            // numeroNotaPrefeitura "s": a confirmação traz o número da prefeitura como o ERP o mandou
+            BeltaroCancelarNfseEnvio envio = Program.Le<BeltaroCancelarNfseEnvio>("example/cancelar.xml");
+            envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero = "202600000000002";
+            plugin.BeltaroCancelarNfse(envio, url, null, ref resposta);
+            Assert.Equal(new[] { "202600000000002" }, Valores(resposta, confirmacao + "/a:Pedido/a:InfPedidoCancelamento/a:IdentificacaoNfse/a:Numero"));
         }
 
         [Fact]

@@ -1088,7 +1088,7 @@ namespace plugins
       	    
 			
 			String numeroNFSe = "";
-			if(CarregaParamNumeroNotaPrefeitura(cnpj))
+			if(!CarregaParamNumeroNotaPrefeitura(cnpj))
 		    {
 		        numeroNFSe = retornaNumeroNfse(numeroNota);
 		    }else

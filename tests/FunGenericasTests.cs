@@ -65,7 +65,7 @@ namespace tests
             string nfse = "<CompNfse><Nfse><InfNfse><Numero>202600000000005</Numero><CodigoVerificacao>ABC</CodigoVerificacao><DataEmissao>2026-12-10T10:00</DataEmissao>"
                 + "<IdentificacaoRps><Numero>9</Numero><Serie>A</Serie><Tipo>1</Tipo></IdentificacaoRps><DataEmissaoRps>2026-12-09</DataEmissaoRps><Competencia>2026-12-01</Competencia>"
                 + "<Servico><Valores><ValorServicos>100.00</ValorServicos><ValorLiquidoNfse>95.00</ValorLiquidoNfse></Valores><ItemListaServico>01.07</ItemListaServico>"
-                + "<Discriminacao>Suporte</Discriminacao><CodigoMunicipio>2304400</CodigoMunicipio></Servico><OrgaoGerador><CodigoMunicipio>2304400</CodigoMunicipio><Uf>CE</Uf></OrgaoGerador>"
+                + "<Discriminacao>Suporte &amp; manutenção &lt;24h&gt;</Discriminacao><CodigoMunicipio>2304400</CodigoMunicipio></Servico><OrgaoGerador><CodigoMunicipio>2304400</CodigoMunicipio><Uf>CE</Uf></OrgaoGerador>"
                 + "</InfNfse></Nfse></CompNfse>";
             string numeroPrefeitura = "";
 
@@ -78,6 +78,7 @@ namespace tests
             Assert.Equal(new[] { "2026-12-09T00:00:00" }, Valores(comp, "//a:Rps/a:DataEmissao"));
             Assert.Equal(new[] { "2026-12-01T00:00:00" }, Valores(comp, "//a:Competencia"));
             Assert.Equal(new[] { "95.00" }, Valores(comp, "//a:ValoresNfse/a:ValorLiquidoNfse"));
+            Assert.Equal(new[] { "Suporte & manutenção <24h>" }, Valores(comp, "//a:Servico/a:Discriminacao"));
             Assert.Equal(new[] { "CE" }, Valores(comp, "//a:OrgaoGerador/a:Uf"));
         }
     }

@@ -287,7 +287,7 @@ namespace Funcoes {
          string codigoMun = codigoMunicipio[0].InnerText;
          string codigoUF = codigoUf[0].InnerText;
          string codigoItemListaServico = itemListaServico[0].InnerText;
-         string discriminacaoXML = discriminacao[0].InnerText;
+         string discriminacaoXML = System.Security.SecurityElement.Escape(discriminacao[0].InnerText);
 
          if (!CarregaParamNumeroNotaPrefeitura(cnpj)) {
             numeroNfseRetorno = retornaNumeroNfse(numeroNfse[0].InnerText);

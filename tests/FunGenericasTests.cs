@@ -30,6 +30,7 @@ namespace tests
             Assert.Equal("A1", FunGenericas.retornaNumeroNfse("A1"));
             Assert.Equal("202600000000123", FunGenericas.VerificaNumeroNfseParam(CNPJ, "202600000000123"));
             Assert.Equal("123", FunGenericas.VerificaNumeroNfseParam(OUTRO_CNPJ, "202600000000123"));
+            Assert.Equal(DateTime.Now.Year + "00000000000", FunGenericas.NumeroNotaPadraoAbrasf(""));
         }
 
         [Fact]

@@ -568,7 +568,7 @@ namespace Funcoes {
       public static string NumeroNotaPadraoAbrasf(string psNumero) {
          string ano = DateTime.Now.Year.ToString();
          if (psNumero == "") {
-            psNumero = (ano + "0".PadRight(11));
+            psNumero = (ano + "0".PadLeft(11, '0'));
          } else {
             if (psNumero.Length < 9) {
                psNumero = (ano + psNumero.PadLeft(11, '0'));

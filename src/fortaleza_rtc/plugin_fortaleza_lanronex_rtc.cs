@@ -15,20 +15,6 @@ using Funcoes;
 using nfsecomum;
 using nfsetipos;
 
-#pragma warning disable CS0105 // The using directive for 'Funcoes' appeared previously in this namespace
-#pragma warning restore CS0105 // The using directive for 'Funcoes' appeared previously in this namespace
-#pragma warning disable CS0105 // The using directive for 'nfsetipos' appeared previously in this namespace
-#pragma warning restore CS0105 // The using directive for 'nfsetipos' appeared previously in this namespace
-
-#pragma warning disable CS8618 // Non-nullable variable must contain a non-null value when exiting constructor. Consider declaring as nullable.
-#pragma warning disable CS8632 // The annotation for nullable reference types should only be used in code within a '#nullable' annotations context.
-#pragma warning disable CS8600 // Converting null literal or possible null value to non-nullable type.
-#pragma warning disable CS0168 // Variable is declared but never used
-#pragma warning disable CS0219 // Variable is assigned but its value is never used
-#pragma warning disable CS8603 // Possible null reference return.
-#pragma warning disable CS8602 // Dereference of a possibly null reference.
-#pragma warning disable CS8604 // Possible null reference argument.
-#pragma warning disable CS1591 // Missing XML comment for publicly visible type or member
 namespace plugins
 {
     public partial class plugin_fortaleza_rtc: IPluginSolucao
@@ -1230,11 +1216,3 @@ namespace plugins
 		} 
 	}
 }
-#pragma warning restore CS1591 // Missing XML comment for publicly visible type or member
-#pragma warning restore CS8632 // The annotation for nullable reference types should only be used in code within a '#nullable' annotations context.
-#pragma warning restore CS8604 // Possible null reference argument.
-#pragma warning restore CS8603 // Possible null reference return.
-#pragma warning restore CS8602 // Dereference of a possibly null reference.
-#pragma warning restore CS8600 // Converting null literal or possible null value to non-nullable type.
-#pragma warning restore CS0168 // Variable is declared but never used
-#pragma warning restore CS0219 // Variable is assigned but its value is never used

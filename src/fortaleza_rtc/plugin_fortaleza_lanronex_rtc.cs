@@ -876,7 +876,7 @@ namespace plugins
                 infDest.Rps.IdentificacaoRps.Tipo = nfseOrig.IdentificacaoRps.Tipo;
             }
             infDest.Rps.DataEmissao = nfseOrig.DataEmissaoRps;
-            infDest.Rps.Status = (sbyte)1;
+            infDest.Rps.Status = 1;
             infDest.Rps.RpsSubstituido = null;
             infDest.Competencia = nfseOrig.Competencia;
 
@@ -916,19 +916,19 @@ namespace plugins
             {
                 case 1:
                 case 2:
-                    servDest.ExigibilidadeISS = (sbyte)1;
+                    servDest.ExigibilidadeISS = 1;
                     break;
                 case 3:
-                    servDest.ExigibilidadeISS = (sbyte)3;
+                    servDest.ExigibilidadeISS = 3;
                     break;
                 case 4:
-                    servDest.ExigibilidadeISS = (sbyte)5;
+                    servDest.ExigibilidadeISS = 5;
                     break;
                 case 5:
-                    servDest.ExigibilidadeISS = (sbyte)6;
+                    servDest.ExigibilidadeISS = 6;
                     break;
                 case 6:
-                    servDest.ExigibilidadeISS = (sbyte)7;
+                    servDest.ExigibilidadeISS = 7;
                     break;
             }
             servDest.MunicipioIncidenciaSpecified = false;

@@ -364,7 +364,7 @@ namespace plugins
 					    if (tomorig.IdentificacaoTomador.CpfCnpj != null )
 					    {
 					        tomdest.IdentificacaoTomador.CpfCnpj = new nfse_fortaleza.tcCpfCnpj();
-					        tomdest.IdentificacaoTomador.CpfCnpj.ItemElementName = (nfse_fortaleza.ItemChoiceType)(tomorig.IdentificacaoTomador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? 0 : 1);
+					        tomdest.IdentificacaoTomador.CpfCnpj.ItemElementName = tomorig.IdentificacaoTomador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_fortaleza.ItemChoiceType.Cnpj : nfse_fortaleza.ItemChoiceType.Cpf;
 					        tomdest.IdentificacaoTomador.CpfCnpj.Item = tomorig.IdentificacaoTomador.CpfCnpj.Item;
 					    }
 					    if (tomorig.IdentificacaoTomador.InscricaoMunicipal != null) tomdest.IdentificacaoTomador.InscricaoMunicipal = tomorig.IdentificacaoTomador.InscricaoMunicipal;
@@ -468,7 +468,7 @@ namespace plugins
                             default:
                                 destinatario.CpfCnpj = new nfse_fortaleza.tcCpfCnpj();
                                 destinatario.CpfCnpj.Item = destOrig.Item;
-                                destinatario.CpfCnpj.ItemElementName = (nfse_fortaleza.ItemChoiceType)(inforig.IBSCBS.dest.ItemElementName == tcTipoDocumentoIdentificacao.Cnpj ? 0 : 1);
+                                destinatario.CpfCnpj.ItemElementName = inforig.IBSCBS.dest.ItemElementName == tcTipoDocumentoIdentificacao.Cnpj ? nfse_fortaleza.ItemChoiceType.Cnpj : nfse_fortaleza.ItemChoiceType.Cpf;
                                 destinatario.NaoNif = 0;
                                 break;
                         }
@@ -585,7 +585,7 @@ namespace plugins
                                         default:
                                             documento.Fornecedor.CpfCnpj = new nfse_fortaleza.tcCpfCnpj();
                                             documento.Fornecedor.CpfCnpj.Item = doc.fornec.Item;
-                                            documento.Fornecedor.CpfCnpj.ItemElementName = (nfse_fortaleza.ItemChoiceType)(doc.fornec.ItemElementName == tcTipoDocumentoIdentificacao.Cnpj ? 0 : 1);
+                                            documento.Fornecedor.CpfCnpj.ItemElementName = doc.fornec.ItemElementName == tcTipoDocumentoIdentificacao.Cnpj ? nfse_fortaleza.ItemChoiceType.Cnpj : nfse_fortaleza.ItemChoiceType.Cpf;
                                             documento.Fornecedor.NaoNif = 0;
                                             break;
                                     }

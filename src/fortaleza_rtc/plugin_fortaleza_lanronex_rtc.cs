@@ -548,22 +548,22 @@ namespace plugins
                                 // Documentos Fiscais Outros
                                 else if (doc.ItemElementName == tcDocumentosChoiceType.Doc)
                                 {
-                                    nfsetipos.tcDocFiscalOutro docOutro = (nfsetipos.tcDocFiscalOutro)doc.Item;
+                                    nfsetipos.tcDocFiscalOutro docFiscalOutro = (nfsetipos.tcDocFiscalOutro)doc.Item;
                                     documento.DocumentosFiscaisOutro = new nfse_fortaleza.tcDocumentosFiscaisOutro
                                     {
-                                        CodigoMunicipioDocFiscal = docOutro.cMunDocFiscal,
-                                        NumeroDocumentoFiscal = docOutro.nDocFiscal,
-                                        DescTipoChaveDFe = docOutro.xDocFiscal
+                                        CodigoMunicipioDocFiscal = docFiscalOutro.cMunDocFiscal,
+                                        NumeroDocumentoFiscal = docFiscalOutro.nDocFiscal,
+                                        DescTipoChaveDFe = docFiscalOutro.xDocFiscal
                                     };
                                 }
                                 // Documentos Outros
                                 else if (doc.ItemElementName == tcDocumentosChoiceType.Outros)
                                 {
-                                    nfsetipos.tcDocOutro docDestinario = (nfsetipos.tcDocOutro)doc.Item;
+                                    nfsetipos.tcDocOutro docOutro = (nfsetipos.tcDocOutro)doc.Item;
                                     documento.DocumentosOutro = new nfse_fortaleza.tcDocumentosOutro
                                     {
-                                        NumeroDocumentoOutro = docDestinario.nDoc,
-                                        DescDocumentoOutro = docDestinario.xDoc
+                                        NumeroDocumentoOutro = docOutro.nDoc,
+                                        DescDocumentoOutro = docOutro.xDoc
                                     };
                                 }
 

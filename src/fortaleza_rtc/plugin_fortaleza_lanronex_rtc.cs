@@ -209,11 +209,11 @@ namespace plugins
 				
 				if(codMunEntrada == codMunServico && servicoorig.ExigibilidadeISS == 1)
 				{		
-					infrpsdest.NaturezaOperacao = 1; // do for   Tributacao no Municipio.
+					infrpsdest.NaturezaOperacao = 1; // Tributacao no Municipio.
 				}
 				else if(codMunEntrada != codMunServico && servicoorig.ExigibilidadeISS == 1)
 				{
-					infrpsdest.NaturezaOperacao = 2; // fora fitro Tributacao fora do Municipio.
+					infrpsdest.NaturezaOperacao = 2; // Tributacao fora do Municipio.
 				}else{
 				    infrpsdest.NaturezaOperacao = 1; 
 				}
@@ -850,7 +850,7 @@ namespace plugins
                 nfseDest.EnderecoPrestadorServico.Complemento = nfseOrig.PrestadorServico.Endereco.Complemento;
                 nfseDest.EnderecoPrestadorServico.Bairro = nfseOrig.PrestadorServico.Endereco.Bairro;
                 nfseDest.EnderecoPrestadorServico.CodigoMunicipioSpecified = nfseOrig.PrestadorServico.Endereco.CodigoMunicipioSpecified;
-                nfseDest.EnderecoPrestadorServico.CodigoMunicipio = nfseOrig.PrestadorServico.Endereco.CodigoMunicipio; ;
+                nfseDest.EnderecoPrestadorServico.CodigoMunicipio = nfseOrig.PrestadorServico.Endereco.CodigoMunicipio;
                 nfseDest.EnderecoPrestadorServico.Uf = nfseOrig.PrestadorServico.Endereco.Uf;
                 nfseDest.EnderecoPrestadorServico.CodigoPaisSpecified = false;
                 nfseDest.EnderecoPrestadorServico.Cep = nfseOrig.PrestadorServico.Endereco.Cep.ToString();

@@ -122,7 +122,7 @@ namespace Funcoes {
       }
 
       public static string BuscaCampoComplementoRps(BeltaroEnviarLoteRpsEnvio envio, string campo, string numeroRps, string serieRps, SByte tipo) {
-         string BuscaComplementosConfigurador = "";
+         string valor = "";
          for (int j = 0; j < envio.ComplementoRps.Length; j++) {
             if (envio.ComplementoRps[j].IdentificacaoRps.Numero.Equals(numeroRps) && envio.ComplementoRps[j].IdentificacaoRps.Serie.Equals(serieRps) && envio.ComplementoRps[j].IdentificacaoRps.Tipo.Equals(tipo)) {
                if (envio.ComplementoRps[j].Complemento == null) {
@@ -131,18 +131,18 @@ namespace Funcoes {
                }
                for (int i = 0; i < envio.ComplementoRps[j].Complemento.Length; i++) {
                   if (envio.ComplementoRps[j].Complemento[i].Nome.ToLower() == campo.ToLower()) {
-                     BuscaComplementosConfigurador = envio.ComplementoRps[j].Complemento[i].Valor;
-                     Log.WriteLine("Complemento Rps: " + campo + " = " + BuscaComplementosConfigurador);
-                     return BuscaComplementosConfigurador;
+                     valor = envio.ComplementoRps[j].Complemento[i].Valor;
+                     Log.WriteLine("Complemento Rps: " + campo + " = " + valor);
+                     return valor;
                   }
                }
             }
          }
-         return BuscaComplementosConfigurador;
+         return valor;
       }
 
       public static string BuscaCampoComplementoServicos(BeltaroEnviarLoteRpsEnvio envio, string campo, string numeroRps, string serieRps, SByte tipo, string seqServico) {
-         string BuscaComplementosConfigurador = "";
+         string valor = "";
          for (int j = 0; j < envio.ComplementoServicos.Length; j++) {
             if (envio.ComplementoServicos[j].IdentificacaoRps.Numero.Equals(numeroRps) && envio.ComplementoServicos[j].IdentificacaoRps.Serie.Equals(serieRps) && envio.ComplementoServicos[j].IdentificacaoRps.Tipo.Equals(tipo) && envio.ComplementoServicos[j].SeqServico.Equals(seqServico)) {
                if (envio.ComplementoServicos[j].Complemento == null) {
@@ -151,14 +151,14 @@ namespace Funcoes {
                }
                for (int i = 0; i < envio.ComplementoServicos[j].Complemento.Length; i++) {
                   if (envio.ComplementoServicos[j].Complemento[i].Nome.ToLower() == campo.ToLower()) {
-                     BuscaComplementosConfigurador = envio.ComplementoServicos[j].Complemento[i].Valor;
-                     Log.WriteLine("Complemento ComplementoServicos seq(" + seqServico + "): " + campo + " = " + BuscaComplementosConfigurador);
-                     return BuscaComplementosConfigurador;
+                     valor = envio.ComplementoServicos[j].Complemento[i].Valor;
+                     Log.WriteLine("Complemento ComplementoServicos seq(" + seqServico + "): " + campo + " = " + valor);
+                     return valor;
                   }
                }
             }
          }
-         return BuscaComplementosConfigurador;
+         return valor;
       }
 
       public static string AlfaTamanhoMax(string psString, int piTam) {
@@ -406,8 +406,7 @@ namespace Funcoes {
 
       public static void Descrip(string chave, ref string texto) {
          if (texto != null && !texto.Equals("")) {
-            string resposta = CriptografaAES.Descifra_Mensagem(chave, texto.Trim());
-            texto = resposta;
+            texto = CriptografaAES.Descifra_Mensagem(chave, texto.Trim());
          }
       }
 

@@ -14,14 +14,14 @@ using static tests.Xml;
 
 namespace tests
 {
-    /// <summary>Cada job como o integrador o chama, contra o serviço de Fortaleza (stand-in) recém-iniciado.</summary>
-    public class Jobs : IDisposable
+    /// <summary>Cada operação do plug-in como o integrador a chama, contra o serviço de Fortaleza (stand-in) recém-iniciado.</summary>
+    public class OperacoesTests : IDisposable
     {
         private readonly ServidorIss servidor = new ServidorIss();
         private readonly string url;
         private readonly IPluginSolucao plugin = new plugins.plugin_fortaleza_rtc();
 
-        public Jobs()
+        public OperacoesTests()
         {
             TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
             livre.Start();

@@ -1,10 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Security;
-using System.Text;
-using System.Threading.Tasks;
-using System.Xml;
 using fortaleza_iss;
 using integrador;
 using nfsecomum;
@@ -148,35 +144,26 @@ namespace tests
             Assert.Empty(Valores(resposta, "//a:CompNfse"));
         }
 
+        /// <summary>O serviço de Fortaleza que recebe o lote mas responde à consulta de situação só com a lista de mensagens.</summary>
+        private class ServidorSemSituacao : ServidorIss
+        {
+            protected override string Executa(string operacao, string dados)
+            {
+                return operacao != "ConsultarSituacaoLoteRpsV3" ? base.Executa(operacao, dados)
+                    : "<ConsultarSituacaoLoteRpsResposta xmlns=\"http://www.ginfes.com.br/servico_consultar_situacao_lote_rps_resposta_v03.xsd\"><ListaMensagemRetorno xmlns=\"http://www.ginfes.com.br/tipos_v03.xsd\">"
+                        + "<MensagemRetorno><Codigo>E86</Codigo><Mensagem>Protocolo não encontrado.</Mensagem><Correcao /></MensagemRetorno></ListaMensagemRetorno></ConsultarSituacaoLoteRpsResposta>";
+            }
+        }
+
         [Fact]
         public void SituacaoSoComMensagens()
         {
-            // um serviço que recebe o lote mas responde à consulta de situação com a lista de mensagens
-            HttpListener servico = new HttpListener();
-            servico.Prefixes.Add(url + "Mensagens/");
-            servico.Start();
-            Task.Run(() =>
-            {
-                foreach (string retorno in new[] {
-                    "<EnviarLoteRpsResposta xmlns=\"http://www.ginfes.com.br/servico_enviar_lote_rps_resposta_v03.xsd\"><NumeroLote>1</NumeroLote><DataRecebimento>2026-12-11T10:00:00</DataRecebimento><Protocolo>7</Protocolo></EnviarLoteRpsResposta>",
-                    "<ConsultarSituacaoLoteRpsResposta xmlns=\"http://www.ginfes.com.br/servico_consultar_situacao_lote_rps_resposta_v03.xsd\"><ListaMensagemRetorno xmlns=\"http://www.ginfes.com.br/tipos_v03.xsd\">"
-                        + "<MensagemRetorno><Codigo>E86</Codigo><Mensagem>Protocolo não encontrado.</Mensagem><Correcao /></MensagemRetorno></ListaMensagemRetorno></ConsultarSituacaoLoteRpsResposta>" })
-                {
-                    HttpListenerContext contexto = servico.GetContext();
-                    XmlDocument soap = new XmlDocument();
-                    soap.Load(contexto.Request.InputStream);
-                    string operacao = soap.GetElementsByTagName("Body", "*")[0].FirstChild.LocalName;
-                    byte[] corpo = Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><" + operacao + "Response xmlns=\"http://producao.issfortaleza.com.br\">"
-                        + "<return xmlns=\"\">" + SecurityElement.Escape(retorno) + "</return></" + operacao + "Response></soap:Body></soap:Envelope>");
-                    contexto.Response.ContentType = "text/xml; charset=utf-8";
-                    contexto.Response.OutputStream.Write(corpo, 0, corpo.Length);
-                    contexto.Response.Close();
-                }
-            });
+            ServidorSemSituacao servico = new ServidorSemSituacao();
+            servico.Inicia(url + "Mensagens/");
             string resposta = "";
 
             plugin.BeltaroEnviarLoteRpsSincrono(Program.Le<BeltaroEnviarLoteRpsEnvio>("example/enviar.xml"), url + "Mensagens", null, 3, 0, ref resposta);
-            servico.Close();
+            servico.Para();
 
             Assert.Equal(new[] { "E86" }, Valores(resposta, "/a:ConsultarLoteRpsResposta/a:ListaMensagemRetorno/a:MensagemRetorno/a:Codigo"));
         }

@@ -103,7 +103,7 @@ namespace fortaleza_iss
             contexto.Response.Close();
         }
 
-        private string Executa(string operacao, string dados)
+        protected virtual string Executa(string operacao, string dados)
         {
             // RecepcionarLoteRpsV3 -> EnviarLoteRpsResposta em servico_enviar_lote_rps_resposta_v03.xsd, e assim por diante
             Recebidos.Add(dados);
